@@ -612,6 +612,16 @@
                     selectUpdateIndex = op;
                 }
 
+                // A set open-wire bit turns that channel's wiring label red.
+                if (ID.IndexOf("28") >= 0 || ID.IndexOf("24C") >= 0)
+                {
+                    uint wiring = 0;
+                    byte[] wireBits = new byte[AOCh];
+                    if (GetWiring(ref wiring, wireBits) == 0)
+                        for (int i = 0; i < AOCh; i++)
+                            lbWire[i].BackColor = wireBits[i] == 1 ? Color.Red : Color.White;
+                }
+
                 UpdateUnit();
 
                 return useChTypeCode;
@@ -1022,14 +1032,14 @@
             }
 
             /// <summary>
-            /// Returns -1 without sending for IDs that contain none of 28, 22 or 26. On success the
-            /// new code is recorded, so the next UpdateAO sees it differ from preChTypeCode.
+            /// Returns -1 without sending for IDs that contain none of 28, 22, 26 or 24C. On success
+            /// the new code is recorded, so the next UpdateAO sees it differ from preChTypeCode.
             /// </summary>
             short SetChTypeSlew(short chIndex, byte typeCode, byte slewRate)
             {
                 short ret = -1;
                 string id = gIO.module.ID;
-                if (id.IndexOf("28") >= 0 || id.IndexOf("22") >= 0 || id.IndexOf("26") >= 0)
+                if (id.IndexOf("28") >= 0 || id.IndexOf("22") >= 0 || id.IndexOf("26") >= 0 || id.IndexOf("24C") >= 0)
                 {
                     CmdDebug cd = new CmdDebug("SetChTypeSlew_" + chIndex.ToString());
                     ret = AOProtocol.SetAOTypeSlew(gIO, ref cd, chIndex, typeCode, slewRate);
