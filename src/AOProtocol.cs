@@ -51,6 +51,18 @@
             }
 
             /// <summary>
+            /// Outputs the value, then sends storeCmd, which stores the module's current output.
+            /// </summary>
+            static short WriteAndStore(CIO io, ref CmdDebug cd, short chIndex, byte dataFormat, float fVal, short hVal, string storeCmd)
+            {
+                string reply;
+                short ret = Write_AO(io, ref cd, chIndex, dataFormat, fVal, hVal);
+                if (ret == 0)
+                    ret = Protocol.Command(io, ref cd, storeCmd, out reply);
+                return ret;
+            }
+
+            /// <summary>
             /// #AAN(data) outputs the value; the module answers '>'.
             /// </summary>
             public static short Write_AO(CIO io, ref CmdDebug cd, short chIndex, byte dataFormat, float fVal, short hVal)
@@ -80,11 +92,7 @@
             /// </summary>
             public static short SetPowerOn_AO(CIO io, ref CmdDebug cd, byte dataFormat, short chIndex, short hVal, float fVal)
             {
-                string reply;
-                short ret = Write_AO(io, ref cd, chIndex, dataFormat, fVal, hVal);
-                if (ret == 0)
-                    ret = Protocol.Command(io, ref cd, "$" + io.module.Address + "4" + Ch(io, chIndex), out reply);
-                return ret;
+                return WriteAndStore(io, ref cd, chIndex, dataFormat, fVal, hVal, "$" + io.module.Address + "4" + Ch(io, chIndex));
             }
 
             /// <summary>
@@ -100,11 +108,7 @@
             /// </summary>
             public static short SetSafeValue_AO(CIO io, ref CmdDebug cd, byte dataFormat, short chIndex, short hVal, float fVal)
             {
-                string reply;
-                short ret = Write_AO(io, ref cd, chIndex, dataFormat, fVal, hVal);
-                if (ret == 0)
-                    ret = Protocol.Command(io, ref cd, "~" + io.module.Address + "5" + Ch(io, chIndex), out reply);
-                return ret;
+                return WriteAndStore(io, ref cd, chIndex, dataFormat, fVal, hVal, "~" + io.module.Address + "5" + Ch(io, chIndex));
             }
 
             /// <summary>
