@@ -467,7 +467,8 @@
 
             /// <summary>
             /// Periodic refresh. It follows format and type code changes, reads the values for the
-            /// selected view, refreshes units and the wiring column, and returns the current type codes.
+            /// selected view, refreshes units and the wiring column, and returns the current type
+            /// codes to the caller.
             /// </summary>
             public byte[] UpdateAO()
             {
