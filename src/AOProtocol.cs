@@ -23,10 +23,8 @@
 
             static string ToData(CIO io, byte dataFormat, float fVal, short hVal)
             {
-                if (dataFormat == 0)
-                    return (fVal < 0 ? "-" : "+") + Math.Abs(fVal).ToString("00.000", CultureInfo.InvariantCulture);
-                if (dataFormat == 1)
-                    return (fVal < 0 ? "-" : "+") + Math.Abs(fVal).ToString("000.00", CultureInfo.InvariantCulture);
+                if (dataFormat < 2)
+                    return (fVal < 0 ? "-" : "+") + Math.Abs(fVal).ToString(dataFormat == 0 ? "00.000" : "000.00", CultureInfo.InvariantCulture);
                 if (io.module.ID.IndexOf("21") >= 0 || io.module.ID.IndexOf("22") >= 0)
                     return (hVal & 0xFFF).ToString("X3");
                 return ((ushort)hVal).ToString("X4");
