@@ -112,6 +112,9 @@
                     InitChTypeCode(supportChTypeCode);
                     for (short i = 0; i < gIO.module.aoCh; i++)
                         GetTypeSlew(i);
+                    // Seeded from the codes just read, as slot 0 is from gIO.TT below, so that the
+                    // first UpdateAO sees no change.
+                    Array.Copy(useChTypeCode, preChTypeCode, AOCh);
                 }
                 else
                 {
@@ -904,10 +907,12 @@
 
             /// <summary>
             /// Shows power-on values in both columns. Each channel has its own try, so one failure
-            /// does not stop the rest. Nothing is read for IDs containing 7021.
+            /// does not stop the rest, and channels whose read fails keep their previous text.
+            /// Nothing is read for IDs containing 7021.
             /// </summary>
             void ReadPowerON()
             {
+                short ret = 0;
                 float powerOnFVal = 0;
                 int powerOnLVal = 0;
                 if (ID.IndexOf("7021") < 0)
@@ -917,17 +922,20 @@
                         try
                         {
                             if (ID.IndexOf("7021") < 0)
-                                GetPowerOnValue(i, ref powerOnFVal, ref powerOnLVal);
+                                ret = GetPowerOnValue(i, ref powerOnFVal, ref powerOnLVal);
                             else
-                                GetPowerOnValue(-1, ref powerOnFVal, ref powerOnLVal);
+                                ret = GetPowerOnValue(-1, ref powerOnFVal, ref powerOnLVal);
 
                             byte typecode = 0;
                             if (ifMultiTypeCode)
                                 typecode = useChTypeCode[i];
                             else
                                 typecode = (byte)gIO.TT;
-                            ShowData(i, 0, typecode, powerOnFVal, powerOnLVal);
-                            ShowData(i, 1, typecode, powerOnFVal, powerOnLVal);
+                            if (ret == 0)
+                            {
+                                ShowData(i, 0, typecode, powerOnFVal, powerOnLVal);
+                                ShowData(i, 1, typecode, powerOnFVal, powerOnLVal);
+                            }
                         }
                         catch (Exception ex) 
                         {
@@ -979,12 +987,12 @@
             }
 
             /// <summary>
-            /// Protocol exceptions are caught here and not reported. The raw value is cleared
-            /// before the call.
+            /// Protocol exceptions are caught here, not reported, and return -1. The raw value is
+            /// cleared before the call.
             /// </summary>
             short GetPowerOnValue(short chIndex, ref float powerOnFVal, ref int powerOnLVal)
             {
-                short ret = 0;
+                short ret = -1;
                 powerOnLVal = 0;
                 CmdDebug cd = new CmdDebug("GetAOPowerOnValue_" + chIndex.ToString());
                 try

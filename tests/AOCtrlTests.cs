@@ -155,6 +155,15 @@ namespace LANNOTRA.Tests
                 Assert.All(stub.PowerOn, v => Assert.Equal("+04.000", v));
                 Assert.All(stub.Safe, v => Assert.Equal("+04.000", v));
             }
+
+            stub = new ModuleStub("01", 4, 0, Types0To5, 0);
+            stub.PowerOn[2] = "+01.500";
+            using (Panel p = new Panel(stub, "87028C", 0, 0, offline: true, codes: Types0To5))
+            {
+                p.Ctrl.UpdateAO();
+                Assert.Equal("1.500", p.Get<TextBox>("txtAO2").Text);
+                Assert.Equal("+01.500", stub.PowerOn[2]);
+            }
         }
 
         [Fact]
