@@ -122,7 +122,7 @@
                     // gIO.TT.
                     useChTypeCode = new byte[1];
                     preChTypeCode = new byte[1];
-                    preChTypeCode[0] = (byte)gIO.TT;
+                    preChTypeCode[0] = gIO.TT;
                 }
 
                 // Offline, the text boxes and simulated outputs are seeded from stored power-on
@@ -201,8 +201,8 @@
                         lbCH[i] = new Label();
                         lbCH[i].Width = 35;
                         lbCH[i].Height = 18;
-                        lbCH[i].Name = "CH" + (i).ToString();
-                        lbCH[i].Text = "CH:" + (i).ToString();
+                        lbCH[i].Name = "CH" + i.ToString();
+                        lbCH[i].Text = "CH:" + i.ToString();
                         lbCH[i].Location = new Point(xlength, 30 + i * ylength);
                         this.Controls.Add(lbCH[i]);
                         xlength = xlength + lbCH[i].Width + 2;
@@ -212,7 +212,7 @@
                             cboChType[i] = new ComboBox();
                             cboChType[i].Width = 100;
                             cboChType[i].Height = 20;
-                            cboChType[i].Name = "CT" + (i).ToString();
+                            cboChType[i].Name = "CT" + i.ToString();
                             cboChType[i].Location = new Point(xlength, 30 + i * ylength);
                             this.Controls.Add(cboChType[i]);
                             xlength = xlength + cboChType[i].Width + 2;
@@ -220,7 +220,7 @@
                             cboChSlew[i] = new ComboBox();
                             cboChSlew[i].Width = 95;
                             cboChSlew[i].Height = 20;
-                            cboChSlew[i].Name = "CS" + (i).ToString();
+                            cboChSlew[i].Name = "CS" + i.ToString();
                             cboChSlew[i].Location = new Point(xlength, 30 + i * ylength);
                             this.Controls.Add(cboChSlew[i]);
                             xlength = xlength + cboChSlew[i].Width + 2;
@@ -228,7 +228,7 @@
                             btnTypeSlew[i] = new Button();
                             btnTypeSlew[i].Width = 40;
                             btnTypeSlew[i].Height = 20;
-                            btnTypeSlew[i].Name = "TS" + (i).ToString();
+                            btnTypeSlew[i].Name = "TS" + i.ToString();
                             btnTypeSlew[i].Text = "Set";
                             btnTypeSlew[i].Location = new Point(xlength, 30 + i * ylength);
                             this.Controls.Add(btnTypeSlew[i]);
@@ -243,7 +243,7 @@
                         // AOButtonHandler reads the action from the first two letters of this name
                         // and the channel from its last character. Keep the AO and TS prefixes and
                         // the numbering.
-                        btnAO[i].Name = "AO" + (i).ToString();
+                        btnAO[i].Name = "AO" + i.ToString();
                         btnAO[i].Text = "Output";
                         btnAO[i].Location = new Point(xlength, 30 + i * ylength);
                         this.Controls.Add(btnAO[i]);
@@ -253,7 +253,7 @@
                         txtOutput[i] = new TextBox();
                         txtOutput[i].Width = 50;
                         txtOutput[i].Height = 20;
-                        txtOutput[i].Name = "txtAO" + (i).ToString();
+                        txtOutput[i].Name = "txtAO" + i.ToString();
                         txtOutput[i].Text = "0";
                         txtOutput[i].Location = new Point(xlength, 30 + i * ylength);
                         this.Controls.Add(txtOutput[i]);
@@ -266,7 +266,7 @@
                             lbRange[i] = new Label();
                             lbRange[i].Width = 70;
                             lbRange[i].Height = 20;
-                            lbRange[i].Name = "Range" + (i).ToString();
+                            lbRange[i].Name = "Range" + i.ToString();
                             lbRange[i].Text = "0";
                             lbRange[i].Location = new Point(xlength, 30 + i * ylength);
                             this.Controls.Add(lbRange[i]);
@@ -282,7 +282,7 @@
                             lbWire[i] = new Label();
                             lbWire[i].Width = 45;
                             lbWire[i].Height = 18;
-                            lbWire[i].Name = "Wire" + (i).ToString();
+                            lbWire[i].Name = "Wire" + i.ToString();
                             lbWire[i].Text = "Open";
                             lbWire[i].BackColor = Color.White;
                             lbWire[i].Location = new Point(xlength, 30 + i * ylength);
@@ -298,7 +298,7 @@
                         lbAOVal[i] = new Label();
                         lbAOVal[i].Width = 65;
                         lbAOVal[i].Height = 18;
-                        lbAOVal[i].Name = "AOVal" + (i).ToString();
+                        lbAOVal[i].Name = "AOVal" + i.ToString();
                         lbAOVal[i].Text = "0";
                         lbAOVal[i].BackColor = Color.White;
                         lbAOVal[i].Location = new Point(xlength, 30 + i * ylength);
@@ -309,7 +309,7 @@
                         lbAOReadBack[i] = new Label();
                         lbAOReadBack[i].Width = 65;
                         lbAOReadBack[i].Height = 18;
-                        lbAOReadBack[i].Name = "AOVal" + (i).ToString();
+                        lbAOReadBack[i].Name = "AOVal" + i.ToString();
                         lbAOReadBack[i].Text = "0";
                         lbAOReadBack[i].BackColor = Color.Yellow;
                         lbAOReadBack[i].Location = new Point(xlength, 30 + i * ylength);
@@ -319,7 +319,7 @@
                         lbUnit[i] = new Label();
                         lbUnit[i].Width = 80;
                         lbUnit[i].Height = 18;
-                        lbUnit[i].Name = "Unit" + (i).ToString();
+                        lbUnit[i].Name = "Unit" + i.ToString();
                         lbUnit[i].Text = "0";
                         lbUnit[i].Location = new Point(xlength, 30 + i * ylength);
                         this.Controls.Add(lbUnit[i]);
@@ -370,7 +370,7 @@
                         if (ifMultiTypeCode)
                             useTypeCode = useChTypeCode[index];
                         else
-                            useTypeCode = (byte)gIO.TT;
+                            useTypeCode = gIO.TT;
                         // The text box is read in the unit of the current format and converted
                         // first when the engineering box is checked. With protocol 0 the float
                         // format takes the text as typed.
@@ -573,7 +573,7 @@
                 {
                     // Single-type modules take the code from gIO.TT on each refresh, since it can
                     // change outside this control.
-                    useChTypeCode[0] = (byte)gIO.TT;
+                    useChTypeCode[0] = gIO.TT;
                     if (useChTypeCode[0] != preChTypeCode[0])
                     {
                         ifReset = true;
@@ -680,7 +680,7 @@
                             for (int i = 0; i < cboChType[chIndex].Items.Count; i++)
                             {
                                 string item = (string)cboChType[chIndex].Items[i];
-                                if (System.Convert.ToByte(item.Substring(1, 2), 16) == typecode)
+                                if (Convert.ToByte(item.Substring(1, 2), 16) == typecode)
                                 {
                                     cboChType[chIndex].SelectedIndex = i;
                                     ifFind = true;
@@ -710,7 +710,7 @@
                 if (ifMultiTypeCode)
                     typecode = useChTypeCode[chIndex];
                 else
-                    typecode = (byte)gIO.TT;
+                    typecode = gIO.TT;
                 CmdDebug cd = new CmdDebug("ReadAO_" + chIndex.ToString());
                 if (OffLineFlag)
                 {
@@ -738,7 +738,7 @@
                 if (ifMultiTypeCode)
                     typecode = useChTypeCode[chIndex];
                 else
-                    typecode = (byte)gIO.TT;
+                    typecode = gIO.TT;
 
                 if (OffLineFlag)
                 {
@@ -850,7 +850,7 @@
                     if (ifMultiTypeCode)
                         typecode = useChTypeCode[i];
                     else
-                        typecode = (byte)gIO.TT;
+                        typecode = gIO.TT;
 
                     if (action == 0)
                         ret = ReadLastAO(i, ref powerOnFVal, ref powerOnLVal);
@@ -930,7 +930,7 @@
                             if (ifMultiTypeCode)
                                 typecode = useChTypeCode[i];
                             else
-                                typecode = (byte)gIO.TT;
+                                typecode = gIO.TT;
                             if (ret == 0)
                             {
                                 ShowData(i, 0, typecode, powerOnFVal, powerOnLVal);
@@ -968,7 +968,7 @@
                         if (ifMultiTypeCode)
                             typecode = useChTypeCode[i];
                         else
-                            typecode = (byte)gIO.TT;
+                            typecode = gIO.TT;
                         ShowData(i, 0, typecode, safeFVal, safeLVal);
                         ShowData(i, 1, typecode, safeFVal, safeLVal);
                     }
@@ -1107,7 +1107,7 @@
 
             int Firmware
             {
-                get { return (Utility.ToFirmware(gIO.module.Firmware)); }
+                get { return Utility.ToFirmware(gIO.module.Firmware); }
             }
             /// <summary>
             /// Module model ID. All model checks use IndexOf, so "28" matches any ID that contains
@@ -1115,7 +1115,7 @@
             /// </summary>
             string ID
             {
-                get { return gIO.module.ID; ; }
+                get { return gIO.module.ID; }
             }
             short DOCh
             {
