@@ -83,8 +83,7 @@
             /// </summary>
             public AOCtrl(CIO io, bool ifOffline, bool ifMulti, byte[] supportChTypeCode)
             {
-                System.Reflection.Assembly a = System.Reflection.Assembly.GetExecutingAssembly();
-                System.Reflection.AssemblyName an = a.GetName();
+                System.Reflection.AssemblyName an = System.Reflection.Assembly.GetExecutingAssembly().GetName();
                 assemName = an.Name;
                 assemVer = an.Version.ToString();
 
@@ -475,7 +474,6 @@
             /// </summary>
             public byte[] UpdateAO()
             {
-                CmdDebug cd = new CmdDebug("ReadAO");
                 float aoFVal = 0;
                 int hexVal = 0;
                 int op = 0;
@@ -506,7 +504,6 @@
                     op = 0;
                     btnSetPowerOn.Enabled = true;
                     btnSetSafeValue.Enabled = true;
-                    cd = new CmdDebug("ReadAO");
                     for (short i = 0; i < AOCh; i++)     // update analog output
                     {
                         // ReadAO fills the readback column and ReadLastAO fills the AO value
@@ -642,10 +639,9 @@
                 byte typecode = 0;
                 byte slewrate = 0;
                 bool ifFind = false;
-                string id = gIO.module.ID;
                 try
                 {
-                    if (id.IndexOf("28") >= 0 || id.IndexOf("22") >= 0 || id.IndexOf("26") >= 0 || ID.IndexOf("24C")>=0)
+                    if (ID.IndexOf("28") >= 0 || ID.IndexOf("22") >= 0 || ID.IndexOf("26") >= 0 || ID.IndexOf("24C")>=0)
                     {
                         CmdDebug cd = new CmdDebug("GetChTypeSlew_" + chIndex.ToString());
                         ret = AOProtocol.GetAOTypeSlew(gIO, ref cd, chIndex, ref typecode, ref slewrate);
@@ -980,10 +976,8 @@
             /// </summary>
             short SetPowerOnValue(short chIndex)
             {
-                short ret = 0;
                 CmdDebug cd = new CmdDebug("SetAOPowerOnValue_" + chIndex.ToString());
-                ret = AOProtocol.SetPowerOn_AO(gIO, ref cd, useDataFormat, chIndex, realAOHex[chIndex], realAO[chIndex]);
-                return ret;
+                return AOProtocol.SetPowerOn_AO(gIO, ref cd, useDataFormat, chIndex, realAOHex[chIndex], realAO[chIndex]);
             }
 
             /// <summary>
@@ -1019,19 +1013,15 @@
             /// </summary>
             short SetSafeValue(short chIndex)
             {
-                short ret = 0;
                 CmdDebug cd = new CmdDebug("SetAOSafeValue_" + chIndex.ToString());
-                ret = AOProtocol.SetSafeValue_AO(gIO, ref cd, useDataFormat, chIndex, realAOHex[chIndex], realAO[chIndex]);
-                return ret;
+                return AOProtocol.SetSafeValue_AO(gIO, ref cd, useDataFormat, chIndex, realAOHex[chIndex], realAO[chIndex]);
             }
 
             short GetSafeValue(short chIndex, ref float safeFVal, ref int safeLVal)
             {
-                short ret = 0;
                 safeLVal = 0;
                 CmdDebug cd = new CmdDebug("GetAOSafeValue_" + chIndex.ToString());
-                ret = AOProtocol.GetSafeValue_AO(gIO, ref cd, useDataFormat, chIndex, ref safeFVal, ref safeLVal);
-                return ret;
+                return AOProtocol.GetSafeValue_AO(gIO, ref cd, useDataFormat, chIndex, ref safeFVal, ref safeLVal);
             }
 
             private void btnSetSafeValue_Click(object sender, EventArgs e)
@@ -1047,8 +1037,7 @@
             short SetChTypeSlew(short chIndex, byte typeCode, byte slewRate)
             {
                 short ret = -1;
-                string id = gIO.module.ID;
-                if (id.IndexOf("28") >= 0 || id.IndexOf("22") >= 0 || id.IndexOf("26") >= 0 || id.IndexOf("24C") >= 0)
+                if (ID.IndexOf("28") >= 0 || ID.IndexOf("22") >= 0 || ID.IndexOf("26") >= 0 || ID.IndexOf("24C") >= 0)
                 {
                     CmdDebug cd = new CmdDebug("SetChTypeSlew_" + chIndex.ToString());
                     ret = AOProtocol.SetAOTypeSlew(gIO, ref cd, chIndex, typeCode, slewRate);
